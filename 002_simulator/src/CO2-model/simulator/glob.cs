@@ -1,0 +1,7 @@
+namespace Simulatiemodel
+{
+    public static class glob
+    {
+        public static string baseDir;
+    }
+}
