@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using GTLib;
@@ -29,6 +30,32 @@ namespace Simulatiemodel.Tests
             Assert.Equal(uren, simres.RowCount);
             Assert.Equal(29, simres.ColCount);
             Assert.Equal(27, File.ReadAllLines(run.Pad("kanalen.out")).Count(r => r.StartsWith("%(")));
+        }
+
+        [Fact]
+        public void RunVanafDagnrBegTeltDeZomerNaarHetUurVanHetJaar()
+        {
+            int dagBeg = 100;
+            SimulatieRun run = new SimulatieRun();
+            run.Voorbeeldinvoer();
+            run.Schrijf("Jaar.dat", SimulatieRun.Weer(365, 10, 8));
+            run.Schrijf("modelpar.ini", String.Format("[Algemeen]\nNafdeling=1\nWeerdata=Jaar\ndagnrBeg={0}\ndagnrEnd=365\nsaveAll=1\n", dagBeg));
+            Assert.Equal(0, run.Start());
+
+            Matrix simres = run.Lees("Simres.dat");
+            Assert.Equal((365 - dagBeg) * 24, simres.RowCount);
+            double som = 0;
+            int n = 0;
+            for (int h = 0; h < simres.RowCount; h++)
+            {
+                int uurVanJaar = h + dagBeg * 24;
+                if (uurVanJaar > 2184 && uurVanJaar < 6576)
+                {
+                    som += simres[h, 0];
+                    n++;
+                }
+            }
+            Assert.InRange(run.Totals()["EtmtempZomer"], som / n - 0.051, som / n + 0.051);
         }
     }
 }

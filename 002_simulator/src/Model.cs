@@ -29,7 +29,7 @@ namespace Simulatiemodel
         public static bool Synergie = false;
         public static bool SaveAll;
 
-        private int dagBeg;                        // First day for simulation.
+        public static int dagBeg;                  // First day for simulation.
         private int dagEnd;                        // Last day for simulation.
         private double ZonOp = 6;                  // Time of sunrise.
         private double ZonOn = 18;                 // Time of sunset.
@@ -177,7 +177,7 @@ namespace Simulatiemodel
                 }
                 else
                 {
-                    if (h > 2184 && h < 6576)
+                    if (h + dagBeg * 24 > 2184 && h + dagBeg * 24 < 6576)
                     {
                         if (Weer.Iglob(h) > 200)
                         {

@@ -135,6 +135,7 @@ namespace Simulatiemodel
             if (koudebuffer < CapAquif * 3.0) koudebuffer = CapAquif * 3.0;
             Tverdamper = Param.ReadDouble("HeatingSystem",  "Tverdamper", 8.0);
             TempVerlWW = Param.ReadDouble("HeatingSystem",  "TempVerlWW", 1.0);
+            EtmBuffer = new LaagwEtmaalbuffer(koudebuffer, Tverdamper, CapAquif, TempVerlWW);
             Koeltoren = Param.ReadDouble("HeatingSystem",  "Koeltoren", 0.0);
             WKoverschotAquif = Param.ReadInteger("HeatingSystem",  "WKoverschotAquif", 0);
             actualMaxWPtherm = MaxPthWP;
@@ -173,7 +174,7 @@ namespace Simulatiemodel
             else
                 Model.werkdag = false;
 
-            if (Weer.Tout((Model.dag) * 24 + 5) < 5.0)
+            if (Weer.Tout((Model.dag - Model.dagBeg) * 24 + 5) < 5.0)
                 gewensteVullingHTbuffer = maxBuffer * 0.8;
             else
                 gewensteVullingHTbuffer = 0.0;
