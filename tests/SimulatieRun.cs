@@ -87,10 +87,15 @@ namespace Simulatiemodel.Tests
             {
                 int uur = h % 24;
                 double Tout = Tgem - Tseizoen * Math.Cos(2 * Math.PI * (h / 24) / 365) + 3 * Math.Sin(2 * Math.PI * (uur - 9) / 24);
-                double Iglob = (uur > 6 && uur < 18) ? 500 * Math.Sin(Math.PI * (uur - 6) / 12) : 0;
-                sb.AppendLine(String.Format(CultureInfo.InvariantCulture, "{0:0.00} 80 0 {1:0.0} {2:0.0} {3:0.0} 4", Tout, Iglob, Iglob * 0.4, Iglob * 0.6));
+                sb.AppendLine(String.Format(CultureInfo.InvariantCulture, "{0:0.00} 80 0 {1:0.0} {2:0.0} {3:0.0} 4", Tout, Iglob(uur), Iglob(uur) * 0.4, Iglob(uur) * 0.6));
             }
             return sb.ToString();
+        }
+
+        // Global radiation [W/m2] in the generated weather: sun from 6 to 18 hours, 500 W/m2 at noon
+        public static double Iglob(int uur)
+        {
+            return (uur > 6 && uur < 18) ? Math.Round(500 * Math.Sin(Math.PI * (uur - 6) / 12), 1) : 0;
         }
     }
 }
