@@ -310,7 +310,7 @@ namespace GTLib
 
             for (int i = 0; i < rowCount; i++)
             {
-                int index = Convert.ToInt32(Math.Round((this[i, col] - min) / step));
+                int index = Convert.ToInt32(Math.Floor((this[i, col] - min) / step));
                 if (index < 0)
                     index = 0;
                 if (!(index < nbin))
