@@ -14,7 +14,7 @@ namespace Simulatiemodel.Tests
             File.WriteAllText(Path.Combine(glob.baseDir, "LAI1.dat"), "0 3\n365 3\n");
             File.WriteAllText(Path.Combine(glob.baseDir, "modelpar.ini"), "[Algemeen]\nNafdeling=1\n" +
                 "[HeatingSystem]\nBedrOppervlak=2\nKoudebuffer=1000\nCapAquif=200\nTverdamper=8\nTempVerlWW=1\n[Afdeling1]\nm2PerKoelunit=0\n");
-            new Model();
+            new Model("modelpar.ini");
             LaagwEtmaalbuffer buffer = Model.bedrijf.EtmBuffer;
             double volume = 1000.0 / 2 / 10000;
             Assert.True(buffer.aanwezig());

@@ -44,6 +44,23 @@ namespace Simulatiemodel.Tests
         }
 
         [Fact]
+        public void DeksproeiersLatenDeRunDoorlopen()
+        {
+            Assert.True(Week(30, "Deksproeiers=1\n").Totals()["Koudebehoefte"] > 0);
+        }
+
+        [Fact]
+        public void OverschotVanDeHTbufferGaatMetWKoverschotAquifNaarDeAquifer()
+        {
+            string belschema = "[Schema2]\nIglobBelUit=1000\nSavondsUit=0\nSavondsAan=0\nDagnrStartBel=0\nDagnrStopBel=366\n";
+            var vernietigd = Week(30, "BelichtingSchema=2\nBelInt=100\n", belschema).Totals();
+            var naarAquifer = Week(30, "BelichtingSchema=2\nBelInt=100\n[HeatingSystem]\nWKoverschotAquif=1\n", belschema).Totals();
+            Assert.True(vernietigd["Pvernietig"] > 0);
+            Assert.Equal(0, naarAquifer["Pvernietig"]);
+            Assert.True(naarAquifer["naarAquif"] > vernietigd["naarAquif"]);
+        }
+
+        [Fact]
         public void TweeAfdelingenEnSynergieOverEenJaar()
         {
             SimulatieRun run = new SimulatieRun();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 using GTLib;
 
@@ -40,19 +41,22 @@ namespace Simulatiemodel.Tests
             File.WriteAllText(Pad(naam), tekst);
         }
 
-        public int Start()
+        public int Start(params string[] argumenten)
         {
-            ProcessStartInfo psi = new ProcessStartInfo("dotnet", "Simulatiemodel.dll");
+            ProcessStartInfo psi = new ProcessStartInfo("dotnet", argumenten.Prepend("Simulatiemodel.dll"));
             psi.WorkingDirectory = Map;
             psi.RedirectStandardInput = true;
             psi.RedirectStandardOutput = true;
             psi.RedirectStandardError = true;
             using (Process p = Process.Start(psi))
             {
-                p.StandardInput.Close();
+                // the input stays open, as at a console where nobody types: a run that waits for it is killed
+                var uit = p.StandardOutput.ReadToEndAsync();
                 var fout = p.StandardError.ReadToEndAsync();
-                Uitvoer = p.StandardOutput.ReadToEnd() + fout.Result;
+                if (!p.WaitForExit(60000))
+                    p.Kill();
                 p.WaitForExit();
+                Uitvoer = uit.Result + fout.Result;
                 return p.ExitCode;
             }
         }

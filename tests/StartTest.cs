@@ -33,6 +33,16 @@ namespace Simulatiemodel.Tests
         }
 
         [Fact]
+        public void EersteArgumentNoemtHetIniBestand()
+        {
+            SimulatieRun run = new SimulatieRun();
+            run.Voorbeeldinvoer();
+            run.Schrijf("twee.ini", "[Algemeen]\nNafdeling=1\nWeerdata=Winterweek\ndagnrEnd=2\nsaveAll=1\n");
+            Assert.Equal(0, run.Start("twee.ini"));
+            Assert.Equal(2 * 24, run.Lees("Simres.dat").RowCount);
+        }
+
+        [Fact]
         public void RunVanafDagnrBegTeltDeZomerNaarHetUurVanHetJaar()
         {
             int dagBeg = 100;

@@ -41,11 +41,11 @@ namespace Simulatiemodel
         // CREATE
         //***********************************************************************
         // Initialize the model with the constructor.
-        public Model()
+        public Model(string infile)
         { 
             bool logging = false;
 
-            IniReader ini = new IniReader(Path.Combine(glob.baseDir, "modelpar.ini"), logging);
+            IniReader ini = new IniReader(Path.Combine(glob.baseDir, infile), logging);
             int iSynergie = ini.ReadInteger("Algemeen", "Synergie", 0);
             if (iSynergie > 0) Synergie = true;
             int iCO2inPap = ini.ReadInteger("Algemeen", "CO2InPaprika", 0);

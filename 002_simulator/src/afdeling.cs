@@ -330,7 +330,6 @@ namespace Simulatiemodel {
 						Pdeksproeiers = kWaarde * (Tgem - twetbulb);
 						if (Pdeksproeiers < 0) Pdeksproeiers = 0;
 						Console.WriteLine(Pdeksproeiers);
-						Console.ReadLine();
 						var tspd = Temp(Pverw - PVbKoeler - Pfogging - Pdeksproeiers, vent, Weer.Tout(i));
 						if (tspd < spVent)
 							Pdeksproeiers = Pdeksproeiers * (spVent - tspd) / (Tkas - tspd);

@@ -343,7 +343,7 @@ namespace Simulatiemodel
             }
 
             // UPDATE LL Buffer STATUS
-            LaagwBuffer += Kvraag - PthWP * (COP - 1) / COP;
+            LaagwBuffer += Kvraag - PthWP * (COP - 1) / COP + deltapWK;
 
             if (afd[0].Koelwatercirc > 0.0)
             {
