@@ -10,13 +10,15 @@ namespace GTLib.Tests
         [Fact]
         public void EachTypeReadsItsValueOrFallsBackToItsDefault()
         {
-            string f = Maak.TempFile("commentaar zonder dubbele punt\nLengte: 2.5\nAantal : 7\nAan: yes\nUit: no\nNaam: kas1\nReeks: 1.5 2\t3.25\n");
+            string f = Maak.TempFile("commentaar zonder dubbele punt\nLengte: 2.5\nAantal : 7\nAan: yes\nUit: no\nNaam: kas1\nReeks: 1.5 2\t3.25\nPad: C:\\kas\nLeeg:\n");
             Assert.Equal(2.5, new DoubleParameter("Lengte", 0, f).Value);
             Assert.Equal(7, new IntParameter("Aantal", 0, f).Value);
             Assert.True(new BoolParameter("Aan", false, f).Value);
             Assert.False(new BoolParameter("Uit", true, f).Value);
             Assert.Equal("kas1", new StringParameter("Naam", "x", f).Value);
             Assert.Equal(new[] { 1.5, 2, 3.25 }, new DoubleArrayParameter("Reeks", "0", f).Values);
+            Assert.Equal("C:\\kas", new StringParameter("Pad", "x", f).Value);
+            Assert.Equal("", new StringParameter("Leeg", "x", f).Value);
 
             Assert.Equal(1.25, new DoubleParameter("Breedte", 1.25, f).Value);
             Assert.Equal(3, new IntParameter("aantal", 3, f).Value);
@@ -67,6 +69,23 @@ namespace GTLib.Tests
             s.save();
             Storage geladen = new Storage(600, "test", 2007, 3600, 100.0);
             Assert.True(geladen.get(start, start.AddHours(1), 300).equals(fijn));
+        }
+
+        [Fact]
+        public void GetAcrossNewYearReadsThePreviousYearAndLeavesItsOwnYearAsItWas()
+        {
+            DateTime nieuwjaar = new DateTime(2008, 1, 1); // 2007 has 365 days, 2008 has 366
+            Storage vorig = new Storage(3600, "jaar", 2007, 0, 0.0);
+            Storage s = new Storage(3600, "jaar", 2008, 0, 0.0);
+            for (int i = -3; i < 3; i++)
+                (i < 0 ? vorig : s).add(nieuwjaar.AddHours(i), i);
+            vorig.save();
+
+            for (int keer = 0; keer < 2; keer++)
+                Assert.Equal(new double[] { -3, -2, -1, 0, 1, 2 }, s.get(nieuwjaar.AddHours(-3), nieuwjaar.AddHours(2), 3600).ToVector());
+            s.add(nieuwjaar.AddHours(3), 3);
+            s.save();
+            Assert.Equal(new double[] { 0, 1, 2, 3 }, new Storage(3600, "jaar", 2008, 0, 0.0).get(nieuwjaar, nieuwjaar.AddHours(3), 3600).ToVector());
         }
 
         [Fact]

@@ -34,7 +34,7 @@ namespace GTLib
                     continue;
 
                 char[] separator = { ':' };
-                string[] spl = line.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+                string[] spl = line.Split(separator, 2);
 
                 if ((spl[0].Trim() == name))
                 {

@@ -61,21 +61,23 @@ namespace GTLib
             int ind_start = getIndex(refTime,starttime);
             int ind_end = getIndex(refTime,endtime); // Index of last used
             int end_count = ind_end+1;
+            Matrix d = (ind_start < 0 || end_count > count) ? data.Clone() : data; // Own year stays as it is
 
             // Data from previous year needed? Load it
             if (ind_start < 0)
             {
-                data.insRows(load(year - 1), 0);
-                ind_start +=  count;
-                ind_end += count;
+                Matrix prev = load(year - 1);
+                d.insRows(prev, 0);
+                ind_start += prev.RowCount;
+                ind_end += prev.RowCount;
             }
 
             // Data from following year needed? Load it
             if (end_count > count)
-                data.insRows(load(year + 1), data.RowCount);
+                d.insRows(load(year + 1), d.RowCount);
 
             // Insert data for all intervals containing data
-            Matrix d_q = data.GetRows(ind_start, ind_end);
+            Matrix d_q = d.GetRows(ind_start, ind_end);
 
             // Fix edges, subset data
             int nSmoothFromEdge = Math.Min(edgeTolerance / interval + 1, d_q.RowCount);
@@ -212,7 +214,7 @@ namespace GTLib
             }
             else
             {
-                d.Resize(count, 2);
+                d.Resize(c, 2);
             }
             return d;
         }
