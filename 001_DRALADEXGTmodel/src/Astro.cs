@@ -57,12 +57,12 @@ namespace GTLib
         /// </summary>
         public static double Elevation(double daynr, double solarTime, double Latitude)
         {
-            double elev_main = declinat(daynr);
+            double dsp = declinat(daynr);
             double HA = hourAngle(solarTime);
             double xlat = Math.Sin(Latitude * 0.0175);
             double ylat = Math.Cos(Latitude * 0.0175);
 
-            double Elevation = Math.Acos(xlat * Math.Sin(elev_main) + ylat * Math.Cos(elev_main) * Math.Cos(HA));
+            double Elevation = Math.Acos(xlat * Math.Sin(dsp) + ylat * Math.Cos(dsp) * Math.Cos(HA));
             return (.5 * Math.PI - Elevation);
         }
 

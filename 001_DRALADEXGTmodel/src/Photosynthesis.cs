@@ -106,9 +106,9 @@ namespace GTLib
             double result = 0.0;
             double assPartL = 0.0; // assimilation rate coming from leaves
             double totPar = 0.0;
-            double absorbedParShade = 0.0;
+            double assShaded = 0.0;
             double parTemp;
-            double compPointParLight;
+            double assSunlit;
             if (parDif < 0.1)
                 return 0.0;
             // calculate effective photosynthesis
@@ -127,8 +127,8 @@ namespace GTLib
             double xind = Math.Exp(-kdif * lai);
             double refd = ((rcd - refgr) / (refgr - 1.0 / rcd)) * xind * xind;
             //  exponential part of reflectance diffuse
-            double reddoubless = -rcd * rcd * xind * xind; // eq 6.28 pg 94 G&H
-            double rmdd = (rcd + reddoubless / rcd) / (1.0 + reddoubless); // eq 6.27 pg 94 G&H
+            double rdd = -rcd * rcd * xind * xind; // eq 6.28 pg 94 G&H
+            double rmdd = (rcd + rdd / rcd) / (1.0 + rdd); // eq 6.27 pg 94 G&H
             // calculate sunangle and auxiliary variables
             if (elevat < 1.0)
                 elevat = 1.0;
@@ -148,8 +148,8 @@ namespace GTLib
                 double xi = lai * x_gauss[i];
                 double diffusePar = (1.0 - rcd) * kdif *
                     (parDif * (Math.Exp(-kdif * xi) + refd * Math.Exp(kdif * xi) / rcd) / (1.0 + refd) +
-                    rbbb * (Math.Exp(kdif * (xi - lai)) + reddoubless * Math.Exp(kdif * (lai - xi)) / rcd) / (1.0 + reddoubless));
-                compPointParLight = 0.0;
+                    rbbb * (Math.Exp(kdif * (xi - lai)) + rdd * Math.Exp(kdif * (lai - xi)) / rcd) / (1.0 + rdd));
+                assSunlit = 0.0;
                 double parDown = (1.0 - rcb) * parDir * kbdash *
                     (Math.Exp(-kbdash * xi) + rbb * Math.Exp(kbdash * xi) / rcb) / (1.0 + rbb);
                 double parSun = (1.0 - scv) * parDir * kb * Math.Exp(-kb * xi);
@@ -159,10 +159,10 @@ namespace GTLib
                 for (int j = 0; j <= 2; j++)
                 {
                     parTemp = totPar + btdayp * (clmp + cd * (x_gauss[j] - 0.5));
-                    compPointParLight = compPointParLight + w_gauss[j] * maxAssim * (1.0 - Math.Exp(-parTemp * effectiveLight / maxAssim));
+                    assSunlit = assSunlit + w_gauss[j] * maxAssim * (1.0 - Math.Exp(-parTemp * effectiveLight / maxAssim));
                 }
-                absorbedParShade = maxAssim * (1.0 - Math.Exp(-effectiveLight * totPar / maxAssim));
-                assPartL = assPartL + (compPointParLight * eterm + (1.0 - eterm) * absorbedParShade) * w_gauss[i];
+                assShaded = maxAssim * (1.0 - Math.Exp(-effectiveLight * totPar / maxAssim));
+                assPartL = assPartL + (assSunlit * eterm + (1.0 - eterm) * assShaded) * w_gauss[i];
             }
             // eq to 20 pg 11 G&H red mol assim * lai * conversion factor gas
             result = assPartL * lai * 0.000001;

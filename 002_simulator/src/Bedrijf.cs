@@ -115,9 +115,9 @@ namespace Simulatiemodel
 
             if (MaxPelekWK > 0)
             {
-                int Itemp = Param.ReadInteger("HeatingSystem",  "PiekLevering", 0);
-                if (Itemp == 1) Pieklevering = true;
-                if (Itemp == 2) WKWP_gekoppeld = true;
+                int iPiekLevering = Param.ReadInteger("HeatingSystem",  "PiekLevering", 0);
+                if (iPiekLevering == 1) Pieklevering = true;
+                if (iPiekLevering == 2) WKWP_gekoppeld = true;
                 etaElek = Param.ReadDouble("HeatingSystem",  "EtaElek", 40.0) / 100.0;
                 etaTherm = Param.ReadDouble("HeatingSystem",  "EtaTherm", 55.0) / 100.0;
                 MaxPthermWK = (MaxPelekWK / etaElek) * etaTherm;
@@ -166,10 +166,10 @@ namespace Simulatiemodel
             }
 
              
-            int test;
+            int weekdag;
 
-            Math.DivRem(Model.dag - 1, 7, out test);
-            if (test > 1)
+            Math.DivRem(Model.dag - 1, 7, out weekdag);
+            if (weekdag > 1)
                 Model.werkdag = true;
             else
                 Model.werkdag = false;
