@@ -29,8 +29,7 @@ namespace GTLib
             if (node == null)
                 if (defaultValue == null)
                 {
-                    Exception e = new Exception("XmlNode does not exist");
-                    throw e;
+                    throw new Exception("XmlNode does not exist");
                 }
                 else
                     return defaultValue;

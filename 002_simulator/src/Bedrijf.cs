@@ -111,7 +111,7 @@ namespace Simulatiemodel
                 OokZomer = Convert.ToBoolean(Param.ReadInteger("HeatingSystem",  "OokZomer", 0));
             }
 
-            MaxPelekWK = Param.ReadDouble("HeatingSystem",  "PelekWK", 100) / BedrOppervlak / 10.0; ;
+            MaxPelekWK = Param.ReadDouble("HeatingSystem",  "PelekWK", 100) / BedrOppervlak / 10.0;
 
             if (MaxPelekWK > 0)
             {
@@ -159,8 +159,8 @@ namespace Simulatiemodel
 
             if (!Model.CO2inPaprika)
             {
-                vulcurve[1, 0] = zonopon[0] + Convert.ToDouble(startCO2delay);
-                vulcurve[4, 0] = zonopon[1] - Convert.ToDouble(stopCO2advance);
+                vulcurve[1, 0] = zonopon[0] + startCO2delay;
+                vulcurve[4, 0] = zonopon[1] - stopCO2advance;
                 vulcurve[2, 0] = vulcurve[1, 0] + 0.25 * (vulcurve[4, 0] - vulcurve[1, 0]);
                 vulcurve[3, 0] = vulcurve[1, 0] + 0.75 * (vulcurve[4, 0] - vulcurve[1, 0]);
             }
@@ -199,7 +199,7 @@ namespace Simulatiemodel
                 
                 if (WKprofiel.Length > 1)
                 {
-                    if (WKprofiel.Table1(Convert.ToDouble(uur)) > 0.0) WKKmoetAan = true;
+                    if (WKprofiel.Table1(uur) > 0.0) WKKmoetAan = true;
                 }
             }
             // Check if during CO2 period:
@@ -227,7 +227,7 @@ namespace Simulatiemodel
             }
             if (doseerPeriode)
             {
-                Bufferruimte = Math.Max(0.0, vulcurve.Table1(Convert.ToDouble(uur)) - bufferVulling) / 3600.0;
+                Bufferruimte = Math.Max(0.0, vulcurve.Table1(uur) - bufferVulling) / 3600.0;
                 if (Double.IsNaN(Bufferruimte)) Console.WriteLine("we hebben een NaN");
             }
         }

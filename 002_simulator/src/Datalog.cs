@@ -290,7 +290,7 @@ namespace Simulatiemodel
 
         public static void setPthermWP(int uur, double value)
         {
-            data[uur, 23] = value;
+            data[uur, Datalog.PthermWP()] = value;
         }
 
         public static int PthermWP()
@@ -300,7 +300,7 @@ namespace Simulatiemodel
 
         public static double getPthermWP(int uur)
         {
-            return data[uur, 23];
+            return data[uur, Datalog.PthermWP()];
         }
 
         public static void setPvernietig(int uur, double value)

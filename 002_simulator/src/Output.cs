@@ -122,10 +122,10 @@ namespace Simulatiemodel
             outputFile.WriteLine("WPtherm; {0:0000.0}", Model.PthermWP * 3600.0 / 1000000.0);
             outputFile.WriteLine("ESchermUren; {0:0000.}", Model.Eschermdicht);
             outputFile.WriteLine("SchSchermUren; {0:0000.}", Model.Sschermdicht);
-            outputFile.WriteLine("gemPPMoverdag; {0:0000.}", Model.ppm / Convert.ToDouble(Model.nUur));
+            outputFile.WriteLine("gemPPMoverdag; {0:0000.}", Model.ppm / Model.nUur);
             outputFile.WriteLine("CO2dosering; {0:000.0}", co2dose * 3600.0);
-            outputFile.WriteLine("EtmtempWinter; {0:00.0}", Model.Twinter / Convert.ToDouble(Model.nWinter));
-            outputFile.WriteLine("EtmtempZomer; {0:00.0}", Model.Tzomer / Convert.ToDouble(Model.nZomer));
+            outputFile.WriteLine("EtmtempWinter; {0:00.0}", Model.Twinter / Model.nWinter);
+            outputFile.WriteLine("EtmtempZomer; {0:00.0}", Model.Tzomer / Model.nZomer);
             outputFile.WriteLine("NbelichtingsUur; {0:0000.}", Model.nBelUur);
             outputFile.WriteLine("etaElekWKK; {0:0.00}", Model.bedrijf.etaElek);
             outputFile.Close();

@@ -64,7 +64,6 @@ namespace Simulatiemodel {
 			Gooth = inifile.ReadDouble(indexstr, "Gooth", 5);
 			kWaarde = inifile.ReadDouble(indexstr, "kWaarde", 6);
 			TransMax = inifile.ReadDouble(indexstr, "Lichtdoorl", 80) / 100.0;
-			var minimaalVentiledMpsec = Math.Max(inifile.ReadDouble(indexstr, "lekVent", 2.5), 0.5);
 			lekVentperMpsec = Math.Max(inifile.ReadDouble(indexstr, "lekVent", 2.5), 0.5) / 4 / 3600;
 			kgCO2 = inifile.ReadDouble(indexstr, "kgCO2", 180.0) / 3600.0 / 10000.0;
 			kgZuivereCO2 = inifile.ReadDouble(indexstr, "kgZuivereCO2", 000.0) / 3600.0 / 10000.0;
@@ -206,7 +205,7 @@ namespace Simulatiemodel {
 					transNIR *= transNIR_sch;
 					Sschermdicht = true;
 				}
-				if (Model.CO2inPaprika) maxZuiver = ZuivereCO2.Table1(Convert.ToDouble(uur)) / 3600 / 10000;
+				if (Model.CO2inPaprika) maxZuiver = ZuivereCO2.Table1(uur) / 3600 / 10000;
 				else maxZuiver = kgZuivereCO2;
 			}
 			else {
@@ -215,8 +214,8 @@ namespace Simulatiemodel {
 			}
 
 			if (Model.CO2inPaprika) {
-				spVent = SpTabel.Table1(Convert.ToDouble(uur), 2) + LVerh;
-				sp = SpTabel.Table1(Convert.ToDouble(uur), 1) + LVerh;
+				spVent = SpTabel.Table1(uur, 2) + LVerh;
+				sp = SpTabel.Table1(uur, 1) + LVerh;
 			}
 			else spVent = VentTemp;
 
@@ -357,7 +356,7 @@ namespace Simulatiemodel {
 						while (Tkas > vspvent) {
 							vSpKoeler += 0.05;
 							if (vSpKoeler > 1.01) break;
-							PVbKoeler = datasheetKoeler.Table1(vSpKoeler, 2); ;
+							PVbKoeler = datasheetKoeler.Table1(vSpKoeler, 2);
 							Tkas = Temp(Pverw - Pfogging - Pdeksproeiers - PVbKoeler, vent, Weer.Tout(i));
 							VochtafvoerBiBu = deltaXbibu(Tkas, Weer.XVout(i)) * vent;
 							if (gewasVerdamping + Pfogging / 2450000 < VochtafvoerBiBu + datasheetKoeler.Table1(vSpKoeler, 5)) {
@@ -436,18 +435,12 @@ namespace Simulatiemodel {
 					if (double.IsNaN(ppm)) { Console.WriteLine("In de berekening van ppm's is een NaN opgetreden"); }
 					Assim = Photosynthesis.Assimilation(hulpvarApar, hulpvarDpar, sunElevationDegree, ppm, Tkas, lai, CO2);
 				}
-				double y5 = Pheat * 3.6e7;
-				double y6 = CO2gift * 3.6e7;
-				double y7 = maxZuiver * 3.6e7;
 
 				Zuiver = Math.Max(0, CO2gift - Pheat);
-				double y8 = Zuiver * 3.6e7;
 
 				double PthermKeteluit = Math.Min(MaxPthermInWKCbuffer * 1.78 / 31650000 / bedrijf.etaTherm, CO2gift - Zuiver);
 				WKKvoorCO2 = Math.Min(MaxPthermInWKCbuffer, (CO2gift - Zuiver) / 1.78 * 31650000 * bedrijf.etaTherm);
 				KetelvoorCO2 = Math.Min(PthermInKCbuffer, (CO2gift - Zuiver - PthermKeteluit) / 1.78 * 31650000);
-				double y9 = WKKvoorCO2 / 31650000 / bedrijf.etaTherm * 1.78 * 3.6e7;
-				double y10 = KetelvoorCO2 / 31650000 / 0.95 * 1.78 * 3.6e7;
 				if (Zuiver > maxZuiver * 1.01) Console.WriteLine("Deze Zuivere CO2dosering had ik niet verwacht");
 				if (KetelvoorCO2 + WKKvoorCO2 > bedrijf.Bufferruimte * 1.05) {
 					if (!bedrijf.WKKmoetAan)
