@@ -818,9 +818,7 @@ namespace GTLib
             rowCount = rowCount + m.RowCount;
         }
 
-        #region feedback
 
-        #region blackboard model
         /// <summary>
         /// combine n elements in one element of the returned matrix with the mean value
         /// </summary>
@@ -850,8 +848,6 @@ namespace GTLib
 
 
 
-        #endregion blackboard model
-        #endregion feedback
 
 
     }
