@@ -347,6 +347,7 @@ namespace GTLib
                 data.Add(0.0);
             data.RemoveRange(n, Count - n);
             rowCount = n;
+            colCount = Math.Min(colCount, 1);
             data.TrimExcess();
         }
 
@@ -396,14 +397,15 @@ namespace GTLib
             colCount = 0;
             Resize(0);
             while ((s = sr.ReadLine()) != null)
-                if (!s.StartsWith("%") && s.Length > 0) rowCount++;
+                if (!s.StartsWith("%") && s.Trim().Length > 0) rowCount++;
             try
             {
                 int rowC = 0;
-                sr.BaseStream.Position = 0;
+                sr.Close();
+                sr = new StreamReader(FileName);
                 while ((s = sr.ReadLine()) != null)
                 {
-                    if (!s.StartsWith("%") && s.Length > 0)
+                    if (!s.StartsWith("%") && s.Trim().Length > 0)
                     {
 
                         String[] dataString = s.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
@@ -425,6 +427,7 @@ namespace GTLib
             }
             catch
             {
+                sr.Close();
                 throw new Exception(String.Format("File {0} has an illegal format", FileName));
             }
         }
@@ -438,14 +441,15 @@ namespace GTLib
             colCount = 0;
             Resize(0);
             while ((s = sr.ReadLine()) != null)
-                if (!s.StartsWith("%") && s.Length > 0) rowCount++;
+                if (!s.StartsWith("%") && s.Trim().Length > 0) rowCount++;
             try
             {
                 int rowC = 0;
-                sr.BaseStream.Position = 0;
+                sr.Close();
+                sr = new StreamReader(FileName);
                 while ((s = sr.ReadLine()) != null)
                 {
-                    if (!s.StartsWith("%") && s.Length > 0)
+                    if (!s.StartsWith("%") && s.Trim().Length > 0)
                     {
 
                         String[] dataString = s.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
@@ -464,6 +468,7 @@ namespace GTLib
             }
             catch
             {
+                sr.Close();
                 throw new Exception(String.Format("File {0} has an illegal format", FileName));
             }
         }
@@ -484,7 +489,7 @@ namespace GTLib
 
         public void SaveCultureDependent(String FileName, int[] cols)
         {
-            StreamWriter sw = new StreamWriter(FileName);
+            using StreamWriter sw = new StreamWriter(FileName);
             for (int i = 0; i < rowCount; i++)
             {
                 for (int j = 0; j < cols.GetLength(0); j++)
@@ -513,7 +518,7 @@ namespace GTLib
         }
         public void LoadBin(string fileName)
         {
-            BinaryReader br = new BinaryReader(File.Open(fileName, FileMode.Open));
+            using BinaryReader br = new BinaryReader(File.Open(fileName, FileMode.Open));
             int rc = br.ReadInt32();
             int cc = br.ReadInt32();
             name = br.ReadString();

@@ -49,6 +49,17 @@ namespace GTLib.Tests
             d.LoadBin(h);
             Assert.True(a.equals(d));
             Assert.Equal("m", d.Name);
+
+            // a truncated binary file fails and is released
+            File.WriteAllBytes(h, File.ReadAllBytes(h)[..20]);
+            Assert.ThrowsAny<Exception>(() => d.LoadBin(h));
+            Vrij(h);
+        }
+
+        // the file is no longer held open
+        public static void Vrij(string f)
+        {
+            using (File.Open(f, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
         }
 
         [Fact]
@@ -59,6 +70,9 @@ namespace GTLib.Tests
             Matrix b = new Matrix();
             b.LoadCultureDependent(f);
             Assert.True(b.equals(Maak.M(new double[,] { { 300, 1.5 }, { 1e6, 0 } })));
+
+            Assert.ThrowsAny<Exception>(() => a.SaveCultureDependent(f, new[] { 3 }));
+            Vrij(f);
         }
 
         [Fact]
@@ -69,6 +83,12 @@ namespace GTLib.Tests
             b.Load(Maak.TempFile("% kop\n\n1 2.5\n% tussen\n3,4\n"));
             Assert.True(expected.equals(b));
             b.LoadCultureDependent(Maak.TempFile("% kop\n\n1; 2.5\n3 4\n"));
+            Assert.True(expected.equals(b));
+
+            // a byte order mark and lines of spaces only
+            b.Load(Maak.TempFile("\uFEFF1 2.5\n  \n3,4\n \n"));
+            Assert.True(expected.equals(b));
+            b.LoadCultureDependent(Maak.TempFile("\uFEFF1; 2.5\n  \n3 4\n \n"));
             Assert.True(expected.equals(b));
         }
 
@@ -82,6 +102,7 @@ namespace GTLib.Tests
                 Assert.Equal(String.Format("File {0} has an illegal format", f), e.Message);
                 e = Assert.ThrowsAny<Exception>(() => new Matrix().LoadCultureDependent(f));
                 Assert.Equal(String.Format("File {0} has an illegal format", f), e.Message);
+                Vrij(f);
             }
         }
     }
@@ -162,6 +183,10 @@ namespace GTLib.Tests
             Assert.True(m.equals(Maak.M(new double[,] { { 1, 2, 0 }, { 3, 4, 0 }, { 0, 0, 0 } })));
             m.Resize(1, 2);
             Assert.True(m.equals(Maak.M(new double[,] { { 1, 2 } })));
+
+            // one size: a column of that many values
+            m.Resize(4);
+            Assert.True(m.equals(Maak.M(new double[,] { { 1 }, { 2 }, { 0 }, { 0 } })));
         }
 
         [Fact]
