@@ -67,7 +67,7 @@ namespace Simulatiemodel
         private double ElekAquif = 0.0;
 
         public int WKoverschotAquif;
-        private double Tvraag;
+        private double Tvraag = 25.0;
 
         public LaagwEtmaalbuffer EtmBuffer;
 
